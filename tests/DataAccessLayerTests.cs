@@ -1,0 +1,12 @@
+using Xunit;
+
+public class DataAccessLayerTests
+{
+    [Fact]
+    public void GetColumnValueConvertsInt64AndLeavesOtherTypes()
+    {
+        var da = new DataAccessLayer();
+        Assert.Equal(42L, da.GetColumnValue("42", "System.Int64"));
+        Assert.Null(da.GetColumnValue(42, "System.String"));
+    }
+}
