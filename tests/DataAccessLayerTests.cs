@@ -1,6 +1,6 @@
 using Xunit;
 
-public class DataAccessLayerTests
+public class DataAccessLayerTests : StandInTest
 {
     [Fact]
     public void GetColumnValueConvertsInt64AndLeavesOtherTypes()
