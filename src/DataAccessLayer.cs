@@ -421,6 +421,7 @@ public class DataAccessLayer
                 sqlTrans.Commit();
                 IsCommited = true;
                 sqlTrans = null;
+                IsStarted = false;
             }
         }
         catch (Exception ex)
@@ -441,6 +442,7 @@ public class DataAccessLayer
             {
                 sqlTrans.Rollback();
                 sqlTrans = null;
+                IsStarted = false;
             }
         }
         catch (Exception ex)
