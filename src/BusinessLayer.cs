@@ -70,14 +70,11 @@ public class BusinessLayer
                   "<br /><br />Contact no.:"+mobileno+"<br /><br />"+msg; 
                      objMsg.IsBodyHtml = true;
              SmtpClient smtp = new SmtpClient();
-             smtp.Host = "smtp.gmail.com";
-             smtp.EnableSsl = true;
              NetworkCredential NetworkCred = new NetworkCredential();
              NetworkCred.UserName = "carrental@mail.example";
              NetworkCred.Password = "<SMTP_PASSWORD>";
-             smtp.UseDefaultCredentials = true;
+             smtp.UseDefaultCredentials = false;
              smtp.Credentials = NetworkCred;
-             smtp.Port = 587;
 
              smtp.Send(objMsg);
              return true;           
@@ -315,14 +312,11 @@ public class BusinessLayer
                 objMsg.Body = "You Reference Number Is : " + value;
                 objMsg.IsBodyHtml = true;
                 SmtpClient smtp = new SmtpClient();
-                smtp.Host = "smtp.gmail.com";
-                smtp.EnableSsl = true;
                 NetworkCredential NetworkCred = new NetworkCredential();
                 NetworkCred.UserName = "carrental@mail.example";
                 NetworkCred.Password = "<SMTP_PASSWORD>";
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = NetworkCred;
-                smtp.Port = 587;
 
                 smtp.Send(objMsg);
                 return true;
@@ -347,14 +341,11 @@ public class BusinessLayer
                 objMsg.Body = "You Reference Number Is : " + value;
                 objMsg.IsBodyHtml = true;
                 SmtpClient smtp = new SmtpClient();
-                smtp.Host = "smtp.gmail.com";
-                smtp.EnableSsl = true;
                 NetworkCredential NetworkCred = new NetworkCredential();
                 NetworkCred.UserName = "carrental@mail.example";
                 NetworkCred.Password = "<SMTP_PASSWORD>";
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = NetworkCred;
-                smtp.Port = 587;
 
                 smtp.Send(objMsg);
                 return "Ok"; 

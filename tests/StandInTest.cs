@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -5,9 +7,11 @@ using Xunit;
 /// <summary>Starts the stand-ins once for the test run, with the test data in the database.</summary>
 public abstract class StandInTest
 {
+    protected static readonly string MailFolder = Path.Combine(Path.GetTempPath(), "CarRentalMail-" + Guid.NewGuid());
+
     static StandInTest()
     {
-        StandIns.Start();
+        StandIns.Start(MailFolder);
         new DataAccessLayer().ExecuteNonquery(@"
 insert into tblState(StateName) values('Goa');
 insert into tblState(StateName) values('Kerala');
