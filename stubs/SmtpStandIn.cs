@@ -2,10 +2,8 @@
 // storing each message it receives, as received, as one file in a folder.
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 public class SmtpStandIn
 {
@@ -17,21 +15,7 @@ public class SmtpStandIn
         Directory.CreateDirectory(folder);
     }
 
-    public void Start(int port)
-    {
-        var listener = new TcpListener(IPAddress.Loopback, port);
-        listener.Start();
-        new Thread(() =>
-        {
-            while (true)
-            {
-                var client = listener.AcceptTcpClient();
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
-            }
-        }) { IsBackground = true }.Start();
-    }
-
-    void Serve(TcpClient client)
+    public void Serve(TcpClient client)
     {
         using (client)
         {

@@ -6,11 +6,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Mono.Data.Sqlite;
 
 public class SqlServerStandIn
@@ -26,20 +24,6 @@ public class SqlServerStandIn
         File.Delete(dbFile);
         using (var db = Open())
             Exec(db, Rewrite(File.ReadAllText(schemaFile)));
-    }
-
-    public void Start(int port)
-    {
-        var listener = new TcpListener(IPAddress.Loopback, port);
-        listener.Start();
-        new Thread(() =>
-        {
-            while (true)
-            {
-                var client = listener.AcceptTcpClient();
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
-            }
-        }) { IsBackground = true }.Start();
     }
 
     SqliteConnection Open()
@@ -85,7 +69,7 @@ public class SqlServerStandIn
         }
     }
 
-    void Serve(TcpClient client)
+    public void Serve(TcpClient client)
     {
         using (client)
         using (var db = Open())
@@ -132,7 +116,7 @@ public class SqlServerStandIn
                     Send(stream, reply.ToArray());
                 }
             }
-            catch (IOException)
+            catch (Exception)   // the client is gone, or sent what this stand-in does not read: drop the connection
             {
             }
         }

@@ -4,7 +4,9 @@ using System;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
+using System.Net;
 using System.Net.Configuration;
+using System.Net.Sockets;
 using System.Threading;
 
 public static class StandIns
@@ -13,9 +15,24 @@ public static class StandIns
     public static void Start(string mailFolder)
     {
         string server = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["constr"].ConnectionString).DataSource;
-        new SqlServerStandIn(Path.GetTempFileName(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CarRental.sql"))
-            .Start(int.Parse(server.Split(',')[1]));
-        new SmtpStandIn(mailFolder).Start(((SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).Network.Port);
+        Listen(int.Parse(server.Split(',')[1]),
+               new SqlServerStandIn(Path.GetTempFileName(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CarRental.sql")).Serve);
+        Listen(((SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).Network.Port, new SmtpStandIn(mailFolder).Serve);
+    }
+
+    /// <summary>Serves each client that connects to port on 127.0.0.1 on a thread of its own.</summary>
+    static void Listen(int port, Action<TcpClient> serve)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        new Thread(() =>
+        {
+            while (true)
+            {
+                var client = listener.AcceptTcpClient();
+                new Thread(() => serve(client)) { IsBackground = true }.Start();
+            }
+        }) { IsBackground = true }.Start();
     }
 
     static void Main(string[] args)
