@@ -3,6 +3,7 @@ using System.Web;
 using System.Data;
 using System.Data.SqlClient;
 using System.Collections;
+using System.Configuration;
 using System.Net.Mail;
 using System.Net;
 
@@ -71,8 +72,8 @@ public class BusinessLayer
                      objMsg.IsBodyHtml = true;
              SmtpClient smtp = new SmtpClient();
              NetworkCredential NetworkCred = new NetworkCredential();
-             NetworkCred.UserName = "carrental@mail.example";
-             NetworkCred.Password = "<SMTP_PASSWORD>";
+             NetworkCred.UserName = ConfigurationManager.AppSettings["SmtpUserName"];
+             NetworkCred.Password = ConfigurationManager.AppSettings["SmtpPassword"];
              smtp.UseDefaultCredentials = false;
              smtp.Credentials = NetworkCred;
 
@@ -313,8 +314,8 @@ public class BusinessLayer
                 objMsg.IsBodyHtml = true;
                 SmtpClient smtp = new SmtpClient();
                 NetworkCredential NetworkCred = new NetworkCredential();
-                NetworkCred.UserName = "carrental@mail.example";
-                NetworkCred.Password = "<SMTP_PASSWORD>";
+                NetworkCred.UserName = ConfigurationManager.AppSettings["SmtpUserName"];
+                NetworkCred.Password = ConfigurationManager.AppSettings["SmtpPassword"];
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = NetworkCred;
 
@@ -342,8 +343,8 @@ public class BusinessLayer
                 objMsg.IsBodyHtml = true;
                 SmtpClient smtp = new SmtpClient();
                 NetworkCredential NetworkCred = new NetworkCredential();
-                NetworkCred.UserName = "carrental@mail.example";
-                NetworkCred.Password = "<SMTP_PASSWORD>";
+                NetworkCred.UserName = ConfigurationManager.AppSettings["SmtpUserName"];
+                NetworkCred.Password = ConfigurationManager.AppSettings["SmtpPassword"];
                 smtp.UseDefaultCredentials = false;
                 smtp.Credentials = NetworkCred;
 

@@ -141,6 +141,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("fillDataset:" + ex.Message.ToString());
         }
         finally
@@ -168,6 +169,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("ExecuteReader:" + ex.Message.ToString());
         }
     }
@@ -188,6 +190,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("ExecuteReader:" + ex.Message.ToString());
         }
     }
@@ -202,11 +205,12 @@ public class DataAccessLayer
         command.Connection = SqlConn;
         try
         {
-            command.ExecuteReader(CommandBehavior.CloseConnection);
+            command.ExecuteReader(CommandBehavior.CloseConnection).Close();
             status = 1;
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("ExecuteReader:" + ex.Message.ToString());
         }
 
@@ -257,6 +261,7 @@ public class DataAccessLayer
             {
                 RollbackTransaction();
             }
+            CloseConnection();
             throw new Exception("ExecuteNonquery:" + ex.Message.ToString());
         }
         CloseConnection();
@@ -273,6 +278,7 @@ public class DataAccessLayer
         sqlCommand.CommandText = storedProcName;
         sqlCommand.CommandType = CommandType.StoredProcedure;
         object outValue;
+        sqlCommand.Parameters.Clear();
         foreach (System.Data.SqlClient.SqlParameter sqlParam in paramList)
         {
             sqlCommand.Parameters.Add(sqlParam);
@@ -293,6 +299,7 @@ public class DataAccessLayer
                 RollbackTransaction();
             }
 
+            CloseConnection();
             throw new Exception("ExecuteNonquery:" + ex.Message.ToString());
         }
         CloseConnection();
@@ -323,6 +330,7 @@ public class DataAccessLayer
                 RollbackTransaction();
             }
 
+            CloseConnection();
             throw new Exception("ExecuteNonquery:" + ex.Message.ToString());
         }
         CloseConnection();
@@ -339,7 +347,7 @@ public class DataAccessLayer
         switch (dataType)
         {
             case "System.Int64":
-                if (ColumnValue != null)
+                if (ColumnValue != null && ColumnValue != DBNull.Value)
                     return Convert.ToInt64(ColumnValue);
                 else
                     return 0;
@@ -368,6 +376,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("Executescalar:" + ex.Message.ToString());
         }
         CloseConnection();
@@ -390,6 +399,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("Executescalar:" + ex.Message.ToString());
         }
         CloseConnection();
@@ -468,6 +478,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("Executescalar:" + ex.Message.ToString());
         }
         CloseConnection();
@@ -493,6 +504,7 @@ public class DataAccessLayer
         }
         catch (Exception ex)
         {
+            CloseConnection();
             throw new Exception("Executescalar:" + ex.Message.ToString());
         }
         CloseConnection();

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
+using System.Reflection;
 using Xunit;
 
 public class DataAccessLayerTests : StandInTest
@@ -13,6 +14,12 @@ public class DataAccessLayerTests : StandInTest
         var cmd = new SqlCommand(sql);
         cmd.Parameters.AddWithValue(name, value);
         return cmd;
+    }
+
+    /// <summary>The connection that da opens and closes.</summary>
+    static SqlConnection ConnectionOf(DataAccessLayer da)
+    {
+        return (SqlConnection)typeof(DataAccessLayer).GetField("SqlConn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(da);
     }
 
     [Fact]
@@ -41,13 +48,17 @@ public class DataAccessLayerTests : StandInTest
     [Fact]
     public void StoredProcedureCalls()
     {
-        Assert.Equal(1, da.ExecuteNonquery("sp_executesql", new ArrayList {
-            new SqlParameter("@stmt", "update tblCustomer set MobileNo = @mobile where pkCustomerId = @id"),
-            new SqlParameter("@params", "@mobile nvarchar(20), @id int"), new SqlParameter("@mobile", "+91 9811111111"), new SqlParameter("@id", 2) }));
-        Assert.Equal("+91 9811111111", da.ExecuteScalar("select MobileNo from tblCustomer where pkCustomerId = 2"));
+        foreach (var set in new[] { new[] { "MobileNo", "+91 9811111111" }, new[] { "EmailId", "ravi.k@mail.example" } })
+        {
+            Assert.Equal(1, da.ExecuteNonquery("sp_executesql", new ArrayList {
+                new SqlParameter("@stmt", "update tblCustomer set " + set[0] + " = @value where pkCustomerId = @id"),
+                new SqlParameter("@params", "@value nvarchar(50), @id int"), new SqlParameter("@value", set[1]), new SqlParameter("@id", 2) }));
+            Assert.Equal(set[1], da.ExecuteScalar("select " + set[0] + " from tblCustomer where pkCustomerId = 2"));
+        }
         var cmd = new SqlCommand("sp_executesql") { CommandType = CommandType.StoredProcedure };
         cmd.Parameters.AddWithValue("@stmt", "select MobileNo from tblCustomer");
-        Assert.Equal(1, new DataAccessLayer().ExecuteReaderSP(cmd));
+        Assert.Equal(1, da.ExecuteReaderSP(cmd));
+        Assert.Equal(2, da.ExecuteScalar("select count(*) from tblState"));
     }
 
     [Fact]
@@ -58,6 +69,7 @@ public class DataAccessLayerTests : StandInTest
         da.ExecuteNonqueryWithoutTransaction("insert into tblCustomer(FName) values('Unknown procedure')");
         var e = Assert.ThrowsAny<Exception>(() => da.ExecuteNonquery("nosuch", new ArrayList()));
         Assert.Contains("Could not find stored procedure 'nosuch'.", e.Message);
+        Assert.Equal(ConnectionState.Closed, ConnectionOf(da).State);
         Assert.Equal(0, da.ExecuteScalar("select count(*) from tblCustomer where FName = 'Unknown procedure'"));
     }
 
@@ -68,6 +80,8 @@ public class DataAccessLayerTests : StandInTest
         Assert.Equal(1, da.ExecuteNonquery(Command("update tblCarModel set ModelName = 'City' where pkModelId = @id", "@id", 2)));
         Assert.Equal(2, da.ExecuteScalar("select count(*) from tblState"));
         Assert.Equal("Goa", da.ExecuteScalar(Command("select StateName from tblState where pkStateId = @id", "@id", 1)));
+        Assert.ThrowsAny<Exception>(() => da.ExecuteScalar("select NoSuchColumn from tblState"));
+        Assert.Equal(ConnectionState.Closed, ConnectionOf(da).State);
     }
 
     [Fact]
@@ -96,6 +110,7 @@ public class DataAccessLayerTests : StandInTest
     public void GetColumnValueConvertsInt64AndLeavesOtherTypes()
     {
         Assert.Equal(42L, da.GetColumnValue("42", "System.Int64"));
+        Assert.Equal(0, da.GetColumnValue(DBNull.Value, "System.Int64"));
         Assert.Null(da.GetColumnValue(42, "System.String"));
     }
 }
